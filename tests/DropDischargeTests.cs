@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text.RegularExpressions;
 using FistVR;
 using GarlaTro.DropDischargeDisable;
 using UnityEngine;
@@ -30,6 +31,8 @@ public class DropDischargeTests
 
     private static void Drop(SingleActionRevolver revolver, float speed) => revolver.SendMessage("OnCollisionEnter", Hit(speed));
 
+    private static int Reports(SingleActionRevolver revolver) => Regex.Matches(Log.ToString(), $"prevented for {revolver.name} ").Count;
+
     [Fact]
     public void DroppedRevolverWithoutTransferBarKeepsItsRound()
     {
@@ -53,5 +56,20 @@ public class DropDischargeTests
         revolver.Cylinder = null;
         Assert.Throws<NullReferenceException>(() => Drop(revolver, 6f)); // thrown by the game's handler
         Assert.Contains("Error in collision prevention: Object reference not set", Log.ToString());
+    }
+
+    [Fact]
+    public void PreventedDropIsReportedOnceEachDrop()
+    {
+        var revolver = Revolver("Schofield");
+        Drop(revolver, 6f);
+        Drop(revolver, 4f);
+        Assert.Equal(1, Reports(revolver));
+        Engine.RunFrame(1.5f);
+        Drop(revolver, 1f);
+        Assert.Equal(1, Reports(revolver));
+        Drop(revolver, 6f);
+        Assert.Equal(2, Reports(revolver));
+        Assert.False(revolver.Cylinder.Chambers[1].IsSpent);
     }
 }

@@ -114,6 +114,7 @@ namespace GarlaTro.DropDischargeDisable
             // Update state
             state.LastCollisionTime = currentTime;
             state.LastVelocityMagnitude = currentVelocityMagnitude;
+            state.WasRecentlyCollided = true;
             
             // Check if this revolver should cook off from drops
             bool hasTransferBarSafety = revolver.HasTransferBarSafety;
