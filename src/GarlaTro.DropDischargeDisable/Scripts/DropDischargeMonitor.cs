@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using GarlaTro.DropDischargeDisable;
 
 namespace GarlaTro.DropDischargeDisable
 {

@@ -1,6 +1,5 @@
 using HarmonyLib;
 using UnityEngine;
-using GarlaTro.DropDischargeDisable;
 
 namespace GarlaTro.DropDischargeDisable.Patches
 {
