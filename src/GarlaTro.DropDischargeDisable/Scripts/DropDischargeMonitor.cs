@@ -132,7 +132,7 @@ namespace GarlaTro.DropDischargeDisable
             }
             
             // Log collision for debugging
-            bool significantCollision = collision.relativeVelocity.magnitude > 2.0f;
+            bool significantCollision = currentVelocityMagnitude > 2.0f;
             
             // Report discharge prevention
             if (!hasReportedDischarge.ContainsKey(revolver))
@@ -142,7 +142,7 @@ namespace GarlaTro.DropDischargeDisable
             
             if (significantCollision && !hasReportedDischarge[revolver])
             {
-                DropDischargeDisablePlugin.LogInfo($"Drop discharge prevented for {revolver.name} (velocity: {collision.relativeVelocity.magnitude:F1} m/s)");
+                DropDischargeDisablePlugin.LogInfo($"Drop discharge prevented for {revolver.name} (velocity: {currentVelocityMagnitude:F1} m/s)");
                 hasReportedDischarge[revolver] = true;
             }
             
